@@ -1,0 +1,7 @@
+using ValviLix.UnityDatabase.Tables;
+using Data.Records;
+
+namespace Data.Tables
+{
+	public sealed class GoalsTable : BaseTable<GoalRecord> { }
+}

@@ -1,0 +1,7 @@
+using Data.Records;
+using ValviLix.UnityDatabase.Tables;
+
+namespace Data.Tables
+{
+	public sealed class SchemesTable : BaseTable<SchemeRecord> { }
+}
