@@ -11,7 +11,7 @@ using DG.Tweening;
 using Level;
 using Common.Achievements;
 using ColorSpin.UI;
-using ColorSpin.UI.LevelProgressView;
+using static ColorSpin.UI.LevelProgressView;
 using Data.Records;
 using ValviLix.UnityDatabase;
 using SpilGames.Unity.Base.Implementations.Tracking;
@@ -70,7 +70,7 @@ public class GameplayEndlessMode : Gameplay
         // the base class already holds, and these lines read them.
         musicVolumeDisposabe = applicationSettings.ObserveEveryValueChanged(s => s.IsMusicOn)
             .Subscribe(_ => OnMusicVolumeChanged());
-        musicTweener = backgroundMusic.SmoothVolume(backgroundMusicVolume * (applicationSettings.IsMusicOn ? 1f : 0f));
+        musicTweener = backgroundMusic.SmoothVolume(backgroundMusicVolume * (applicationSettings.IsMusicOn ? 1f : 0f), 0.5f);
 
         ApplySegment();
         // Ball count is reset here and again each time a segment finishes scaling in within

@@ -15,7 +15,7 @@ namespace ColorSpin.UI
 {
     public sealed class NoAdsButton : MonoBehaviour
     {
-        public const string PURCHASE_ID = "com.spillabs.colorspinhit.noads";
+        public const string PURCHASE_ID = "com.sylenix.colorspinhit.noads";
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("CSharp.Analyzers", "CA1001", Justification = "Unneedeed.")]
         private IDisposable disposable;

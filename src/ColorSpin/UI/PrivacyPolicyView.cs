@@ -1,6 +1,4 @@
-using ColorSpin.Analytic;
-using ColorSpin.Application.Services.PopupsManager;
-using Common.Popups;
+using Analytic;
 using UnityEngine;
 
 namespace ColorSpin.UI

@@ -1,6 +1,6 @@
 using System;
 using ColorSpin.Advertisement;
-using ColorSpin.Analytic;
+using Analytic;
 using Common.GUI;
 using UniRx;
 using UnityEngine;

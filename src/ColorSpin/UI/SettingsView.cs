@@ -1,5 +1,5 @@
 using ColorSpin.Advertisement;
-using ColorSpin.Analytic;
+using Analytic;
 using ColorSpin.Application;
 using ColorSpin.Application.Install.States;
 using ColorSpin.Application.Services;

@@ -51,13 +51,13 @@ namespace Common.AttributeParameters
         private void CalculateValue()
         {
             // Percent modifiers always scale BaseValue, never the running Value, so order does not
-            // matter: base 10 with Plus 5 and a 0.5 percent modifier gives 10 + 5 + 5 = 20 either
+            // matter: base 10 with Absolute 5 and a 0.5 percent modifier gives 10 + 5 + 5 = 20 either
             // way.
             Value = BaseValue;
             for (int i = 0; i < modifiers.Count; i++)
             {
                 Modifier m = modifiers[i];
-                if (m.Type == ModifierType.Plus)
+                if (m.Type == ModifierType.Absolute)
                 {
                     Value = Value + modifiers[i].Value;
                 }

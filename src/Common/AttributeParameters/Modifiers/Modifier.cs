@@ -6,7 +6,7 @@ namespace Common.AttributeParameters.Modifiers
     public struct Modifier
     {
         /// <summary>
-        /// Value is an absolute amount for Plus and a fraction of the base value for any other
+        /// Value is an absolute amount for Absolute and a fraction of the base value for any other
         /// type.
         /// </summary>
         private readonly float modifierValue;
