@@ -36,6 +36,7 @@ namespace Tests
         {
             ContainerManager.Clear();
             EngineHost.Reset();
+            PlayerPrefs.Save();
             PlayerPrefs.Reload();
             SetStatic(typeof(ValviLix.UnityDatabase.Database), "runtimeInstance", null);
             SetStatic(typeof(ColorSpin.UI.MainMenuView), "firstLaunch", true);

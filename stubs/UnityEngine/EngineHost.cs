@@ -46,6 +46,9 @@ namespace UnityEngine
         /// <summary>All live scene objects that are active in the hierarchy.</summary>
         public static IEnumerable<GameObject> ActiveObjects() => SceneObjects().Where(g => g.activeInHierarchy);
 
+        /// <summary>The components of a type on live scene objects, inactive ones included.</summary>
+        public static List<T> Components<T>() => SceneObjects().SelectMany(g => g.GetComponents<T>()).ToList();
+
         #region Assets
 
         /// <summary>Registers a prefab or other asset under its name; a prefab is kept out of the scene.</summary>
