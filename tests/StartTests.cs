@@ -47,6 +47,8 @@ namespace Tests
             Assert.True(ShootUntil(() => Game.Find("LevelCompleteView") != null));
             Assert.Equal(2u, TestGame.Manager.PlayerAccount.CurrentLevel);
             Assert.Equal(10, TestGame.Manager.PlayerAccount.Currency);
+            Assert.Contains("\"AchievementName\":\"Private\",\"AchievementId\":\"ACHIEVEMENT_ID_PRIVATE\",\"GoalReports\":1,\"ReportsCount\":1,\"Achieved\":true",
+                UnityEngine.PlayerPrefs.GetString("achievements_data"));
             Assert.True(TestGame.RunUntil(() => Game.Find("CurrentLevel")?.GetComponent<UnityEngine.UI.Text>().text == "02", 10f));
 
             TestGame.Restart();

@@ -61,7 +61,11 @@ namespace UniRx
             {
                 this.ignoreTimeScale = ignoreTimeScale;
                 EngineHost.AfterUpdate += Tick;
-                EngineHost.Resetting += () => items.Clear();
+                EngineHost.Resetting += () =>
+                {
+                    items.Clear();
+                    lock (gate) queued.Clear();
+                };
             }
 
             public DateTimeOffset Now => Scheduler.Now;
