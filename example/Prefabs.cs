@@ -61,8 +61,7 @@ namespace Example
             body.transform.localPosition = new Vector3(GoalRadius, 0, 0);
             var filter = body.GetComponent<MeshFilter>();
             if (form == 1) body.Add<CubeDrawer>("meshFilter", filter, "size", 0.6f);
-            else if (form == 2) body.Add<ConeDrawer>("meshFilter", filter, "height", 0.8f, "bottomRadius", 0.35f);
-            else body.Add<CircleDrawer>("meshFilter", filter, "radiusIn", 0f, "radiusOut", 0.4f, "arc", 360f);
+            else body.Add<ConeDrawer>("meshFilter", filter, "height", 0.8f, "bottomRadius", form == 2 ? 0.35f : 0.45f, "nbSides", form == 2 ? 18 : 6);
             body.Add<Goal>("meshRenderer", body.GetComponent<MeshRenderer>());
             body.Add<JellyMeshEffect>("settingsList", new List<JellySettings> { Jelly(), Jelly() });
             var explosion = ScriptableObject.CreateInstance<ExplosionSettings>();

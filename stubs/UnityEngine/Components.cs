@@ -68,44 +68,51 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>As in Unity, the array properties hand out and take copies.</summary>
     public sealed class Mesh : Object
     {
-        public Vector3[] vertices = new Vector3[0];
-        public int[] triangles = new int[0];
-        public Vector3[] normals = new Vector3[0];
-        public Vector2[] uv = new Vector2[0];
+        private Vector3[] vertexArray = new Vector3[0];
+        private int[] triangleArray = new int[0];
+        private Vector3[] normalArray = new Vector3[0];
+        private Vector2[] uvArray = new Vector2[0];
+
+        public Vector3[] vertices { get { return vertexArray.ToArray(); } set { vertexArray = value.ToArray(); } }
+        public int[] triangles { get { return triangleArray.ToArray(); } set { triangleArray = value.ToArray(); } }
+        public Vector3[] normals { get { return normalArray.ToArray(); } set { normalArray = value.ToArray(); } }
+        public Vector2[] uv { get { return uvArray.ToArray(); } set { uvArray = value.ToArray(); } }
 
         public Mesh() { }
 
         internal Mesh(Mesh source)
         {
             name = source.name;
-            vertices = source.vertices.ToArray();
-            triangles = source.triangles.ToArray();
-            normals = source.normals.ToArray();
-            uv = source.uv.ToArray();
+            vertexArray = source.vertexArray;
+            triangleArray = source.triangleArray;
+            normalArray = source.normalArray;
+            uvArray = source.uvArray;
         }
 
         public void Clear()
         {
-            vertices = new Vector3[0];
-            triangles = new int[0];
-            normals = new Vector3[0];
-            uv = new Vector2[0];
+            vertexArray = new Vector3[0];
+            triangleArray = new int[0];
+            normalArray = new Vector3[0];
+            uvArray = new Vector2[0];
         }
 
         public void RecalculateNormals()
         {
-            var result = new Vector3[vertices.Length];
-            for (int i = 0; i + 2 < triangles.Length; i += 3)
+            var result = new Vector3[vertexArray.Length];
+            var t = triangleArray;
+            for (int i = 0; i + 2 < t.Length; i += 3)
             {
-                Vector3 a = vertices[triangles[i]], b = vertices[triangles[i + 1]], c = vertices[triangles[i + 2]];
+                Vector3 a = vertexArray[t[i]], b = vertexArray[t[i + 1]], c = vertexArray[t[i + 2]];
                 Vector3 normal = Vector3.Cross(b - a, c - a);
-                result[triangles[i]] += normal;
-                result[triangles[i + 1]] += normal;
-                result[triangles[i + 2]] += normal;
+                result[t[i]] += normal;
+                result[t[i + 1]] += normal;
+                result[t[i + 2]] += normal;
             }
-            normals = result.Select(n => n.normalized).ToArray();
+            normalArray = result.Select(n => n.normalized).ToArray();
         }
 
         public void RecalculateTangents() { }
