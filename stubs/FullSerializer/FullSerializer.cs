@@ -32,8 +32,6 @@ namespace FullSerializer
 
         public bool Failed => error != null;
 
-        public bool Succeeded => error == null;
-
         public fsResult AssertSuccessWithoutWarnings()
         {
             if (error != null) throw new Exception("fsResult failed: " + error.Message, error);
@@ -112,7 +110,5 @@ namespace FullSerializer
     public static class fsJsonPrinter
     {
         public static string CompressedJson(fsData data) => data.Token.ToString(Formatting.None);
-
-        public static string PrettyJson(fsData data) => data.Token.ToString(Formatting.Indented);
     }
 }

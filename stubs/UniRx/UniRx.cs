@@ -146,8 +146,6 @@ namespace UniRx
         private readonly List<IDisposable> disposables = new List<IDisposable>();
         private bool disposed;
 
-        public int Count => disposables.Count;
-
         /// <summary>Once disposed, whatever is added is disposed at once.</summary>
         public void Add(IDisposable item)
         {
@@ -202,8 +200,6 @@ namespace UniRx
         }
 
         public static IObservable<long> EveryGameObjectUpdate() => new FrameObservable(updateObservers);
-
-        public static IObservable<long> EveryUpdate() => new FrameObservable(updateObservers);
 
         public static IObservable<long> EveryLateUpdate() => new FrameObservable(lateUpdateObservers);
 

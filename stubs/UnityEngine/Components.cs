@@ -54,8 +54,6 @@ namespace UnityEngine
 
         public void SetPath(int index, Vector2[] points) => paths[index] = points.ToArray();
 
-        public Vector2[] GetPath(int index) => paths[index].ToArray();
-
         /// <summary>The first path's points.</summary>
         public Vector2[] points
         {

@@ -14,7 +14,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero => new Vector2(0, 0);
-        public static Vector2 one => new Vector2(1, 1);
         public static Vector2 up => new Vector2(0, 1);
         public static Vector2 right => new Vector2(1, 0);
 
@@ -249,8 +248,6 @@ namespace UnityEngine
 
         private Matrix4x4(float[] values) { m = values; }
 
-        public float this[int row, int column] => m[row * 4 + column];
-
         public static Matrix4x4 TRS(Vector3 position, Quaternion rotation, Vector3 scale)
         {
             Vector3 r = rotation * new Vector3(scale.x, 0, 0);
@@ -296,11 +293,6 @@ namespace UnityEngine
                 return new Matrix4x4(result);
             }
         }
-
-        public Vector3 MultiplyPoint(Vector3 p) => new Vector3(
-            m[0] * p.x + m[1] * p.y + m[2] * p.z + m[3],
-            m[4] * p.x + m[5] * p.y + m[6] * p.z + m[7],
-            m[8] * p.x + m[9] * p.y + m[10] * p.z + m[11]);
 
         public static Vector4 operator *(Matrix4x4 a, Vector4 v) => new Vector4(
             a.m[0] * v.x + a.m[1] * v.y + a.m[2] * v.z + a.m[3] * v.w,
@@ -351,7 +343,6 @@ namespace UnityEngine
 
         public static Color white => new Color(1, 1, 1, 1);
         public static Color black => new Color(0, 0, 0, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
 
         public static Color Lerp(Color a, Color b, float t)
         {
@@ -396,8 +387,6 @@ namespace UnityEngine
 
         /// <summary>Both bounds are included.</summary>
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);
-
-        public static float value => (float)random.NextDouble();
     }
 
     [Serializable]

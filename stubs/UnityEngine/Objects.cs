@@ -65,7 +65,6 @@ namespace UnityEngine
         private Transform transformValue;
 
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject() : this("New Game Object") { }
 
@@ -192,12 +191,9 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public bool CompareTag(string value) => gameObject.tag == value;
-        public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -218,8 +214,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -242,12 +236,6 @@ namespace UnityEngine
             var routine = (IEnumerator)Messages.Call(this, methodName, null);
             return routine == null ? null : StartCoroutine(routine);
         }
-
-        public void StopCoroutine(Coroutine coroutine) => coroutines.Remove(coroutine);
-
-        public void StopAllCoroutines() => coroutines.Clear();
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

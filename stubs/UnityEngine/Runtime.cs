@@ -18,7 +18,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
 
         internal static void Advance(float seconds)
         {
@@ -131,7 +130,6 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static bool runInBackground { get; set; }
-        public static bool isPlaying => true;
         public static string productName => Environment.GetEnvironmentVariable("GAME_PRODUCT_NAME") ?? "Game";
         public static string identifier => Environment.GetEnvironmentVariable("GAME_IDENTIFIER") ?? "game";
         public static string dataPath => AppContext.BaseDirectory;
