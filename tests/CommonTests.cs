@@ -55,7 +55,7 @@ namespace Tests
             EngineHost.Frame(0.1f);
             EngineHost.Frame(0.1f);
             Assert.Equal(1, buttons);
-            Assert.Equal(1, directions.Count);
+            Assert.Single(directions);
 
             ((IDisposable)input).Dispose();
             UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonUp(InputManager.ALT_RIGHT_BUTTON_NAME);
