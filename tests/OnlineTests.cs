@@ -51,7 +51,8 @@ namespace Tests
                 Environment.SetEnvironmentVariable("PLAY_GAMES_PLAYER", "player-1");
 
                 TestGame.StartToMenu();
-                Assert.Equal(3u, JsonSerializer.Deserialize<PlayerAccount>(storage.Values["player-1"]).CurrentLevel);
+                Assert.True(TestGame.RunUntil(() => JsonSerializer.Deserialize<PlayerAccount>(storage.Values["player-1"]).CurrentLevel == 3, 3f, true));
+                Assert.Equal(3u, TestGame.Manager.PlayerAccount.CurrentLevel);
 
                 TestGame.Manager.PlayerAccount.IncreaseLevel();
                 TestGame.Manager.SavePlayerAccount();

@@ -29,6 +29,8 @@ namespace Tests
                 Environment.SetEnvironmentVariable(setting, null);
             }
             Restart();
+            // No cross-promotion unless a test sets one: the built-in list names hosts off this machine.
+            RemoteConfig("{\"Global_Settings\":{\"CrossPromoList\":[]}}");
         }
 
         /// <summary>As the process ends and starts again: what is in memory goes, the save folder stays.</summary>
