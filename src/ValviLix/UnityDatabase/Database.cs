@@ -16,6 +16,7 @@ namespace ValviLix.UnityDatabase
         private static Database runtimeInstance;
 
         private readonly Dictionary<Type, ScriptableObjectTable> tables = new Dictionary<Type, ScriptableObjectTable>();
+        private readonly Dictionary<Type, Type> tableTypes = new Dictionary<Type, Type>();
 
         public static IRuntimeDatabase RuntimeInstance
         {
@@ -24,8 +25,13 @@ namespace ValviLix.UnityDatabase
 
         public ITable<TRecord> GetTable<TRecord>() where TRecord : IRecord
         {
-            var tableType = typeof(TRecord).Assembly.GetTypes()
-                .FirstOrDefault(t => !t.IsAbstract && typeof(ScriptableObjectTable).IsAssignableFrom(t) && typeof(ITable<TRecord>).IsAssignableFrom(t));
+            Type tableType;
+            if (!tableTypes.TryGetValue(typeof(TRecord), out tableType))
+            {
+                tableType = typeof(TRecord).Assembly.GetTypes()
+                    .FirstOrDefault(t => !t.IsAbstract && typeof(ScriptableObjectTable).IsAssignableFrom(t) && typeof(ITable<TRecord>).IsAssignableFrom(t));
+                tableTypes[typeof(TRecord)] = tableType;
+            }
             return tableType == null ? null : (ITable<TRecord>)LoadTable(tableType);
         }
 
