@@ -75,7 +75,7 @@ namespace FullSerializer
             }
         }
 
-        private sealed class MemberRules : DefaultContractResolver
+        private sealed class MemberRules : UnityEngine.ListedMembersResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
@@ -90,14 +90,6 @@ namespace FullSerializer
                     members.InsertRange(0, fields.Cast<MemberInfo>().Concat(properties));
                 }
                 return members;
-            }
-
-            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
-            {
-                var property = base.CreateProperty(member, memberSerialization);
-                property.Readable = true;
-                property.Writable = true;
-                return property;
             }
         }
     }

@@ -80,7 +80,7 @@ namespace UnityEngine
             return null;
         }
 
-        private sealed class FieldResolver : DefaultContractResolver
+        private sealed class FieldResolver : ListedMembersResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType)
             {
@@ -91,14 +91,6 @@ namespace UnityEngine
                         .Where(f => f.IsPublic ? !f.IsNotSerialized : f.GetCustomAttribute<SerializeField>() != null));
                 }
                 return members;
-            }
-
-            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
-            {
-                var property = base.CreateProperty(member, memberSerialization);
-                property.Readable = true;
-                property.Writable = true;
-                return property;
             }
         }
 
@@ -111,6 +103,18 @@ namespace UnityEngine
 
             public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) =>
                 writer.WriteValue(((Object)value).name);
+        }
+    }
+
+    /// <summary>A Json.NET resolver that reads and writes exactly the members it lists, non-public ones included.</summary>
+    internal abstract class ListedMembersResolver : DefaultContractResolver
+    {
+        protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+        {
+            var property = base.CreateProperty(member, memberSerialization);
+            property.Readable = true;
+            property.Writable = true;
+            return property;
         }
     }
 }
