@@ -83,9 +83,13 @@ namespace Example
             var ball = BallInFlight();
             var goals = Goals();
             if (ball == null || index < 0 || index >= goals.Count) return false;
+            // A goal of one hit keeps its collider while it explodes; a panel goal leaves the panels when destroyed.
+            if (ball.tag == goals[index].tag && goals[index].GetComponent<PanelDrawer>() == null) exploding.Add(goals[index]);
             EngineHost.Send(goals[index].gameObject, "OnTriggerEnter2D", ball.GetComponent<Collider2D>());
             return true;
         }
+
+        private static readonly HashSet<Goal> exploding = new HashSet<Goal>();
 
         /// <summary>Delivers the ball leaving the play area.</summary>
         public static bool Edge()
@@ -104,7 +108,8 @@ namespace Example
             var color = Ring();
             if (color == null) return false;
             var goals = Goals();
-            int index = goals.FindIndex(g => g.tag == color);
+            exploding.RemoveWhere(g => g == null);
+            int index = goals.FindIndex(g => g.tag == color && !exploding.Contains(g));
             bool hit = index >= 0 && Hit(index);
             if (!hit) Edge();
             EngineHost.Frame(FrameTime);

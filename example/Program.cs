@@ -28,7 +28,7 @@ namespace Example
                 if (words.Length == 0 || words[0].StartsWith("#")) continue;
                 Console.WriteLine(Run(words));
             }
-            PlayerPrefs.Save();
+            if (!EngineHost.QuitRequested) UnityEngine.Application.Quit();
             server?.Dispose();
             return 0;
         }

@@ -477,7 +477,7 @@ public class Gameplay : MonoBehaviour
                 bossModeAnimation.onComplete.AddListener(() => {
                     ShowAds();
                     bossModeAnimation.gameObject.SetActive(false);
-                    musicTweener = backgroundMusic.SmoothVolume(backgroundMusicVolume, 0.5f);
+                    musicTweener = backgroundMusic.SmoothVolume(backgroundMusicVolume * (applicationSettings.IsMusicOn ? 1f : 0f), 0.5f);
                     isReady = true; 
                 });
                 bossModeAnimation.DORestart(false);
@@ -542,6 +542,7 @@ public class Gameplay : MonoBehaviour
         OnGoalHit();
         destroyedGoalsCount++;
         cheerfulWords.IncreaseValue(goalObject.transform.position);
+        bool bossHit = currentSegment != null && currentSegment.BossMode;
         // If the object is not among the segment goals, Remove receives null and the list is left
         // as it is.
         segmentGoals.Remove(segmentGoals.FirstOrDefault(g => g.gameObject == goalObject));
@@ -562,7 +563,7 @@ public class Gameplay : MonoBehaviour
             ContainerManager.Get<AchievementsManager>().ReportProgress(AchievementsNames.Marksman, 1);
             ContainerManager.Get<AchievementsManager>().ReportProgress(AchievementsNames.Sniper, 1);
             ContainerManager.Get<AchievementsManager>().ReportProgress(AchievementsNames.Sharpshooter, 1);
-            if (currentSegment != null && currentSegment.BossMode)
+            if (bossHit)
             {
                 ContainerManager.Get<AchievementsManager>().ReportProgress(AchievementsNames.Unstoppable, 100);
                 ContainerManager.Get<AchievementsManager>().ReportProgress(AchievementsNames.EasyPeasy, 1);
@@ -676,7 +677,7 @@ public class Gameplay : MonoBehaviour
                 levelParameters == null ? 0 : levelParameters.LevelSegments.Length, levelProgressViewData.HitGoals);
             ContainerManager.Get<IDisplayer>().Display(new ColorSpin.UI.ReviveView.ReviveViewData(() =>
             {
-                musicTweener = backgroundMusic.SmoothVolume(backgroundMusicVolume, 0.5f);
+                musicTweener = backgroundMusic.SmoothVolume(backgroundMusicVolume * (applicationSettings.IsMusicOn ? 1f : 0f), 0.5f);
                 ballCount = globalSettings.BallsCount;
                 levelProgressViewData.BallsLeft = ballCount;
                 // Reviving clears finished so that misses count again.

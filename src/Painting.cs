@@ -103,12 +103,12 @@ public class Painting : MonoBehaviour
         // there is none and color is null.
         var color = dict.LastOrDefault(c => c.Key < angle).Value;
 
-        int colorIndex = colorsData.IndexOf(color);
-        glowActivators[colorIndex].Glow();
         if(color == null)
         {
             return;
         }
+        int colorIndex = colorsData.IndexOf(color);
+        glowActivators[colorIndex].Glow();
         // The ball takes the color's id as its tag, which Goal compares with its own tag on hit.
         collision.tag = color.ColorId;
         var renderer = collision.gameObject.GetComponentInChildren<MeshRenderer>();

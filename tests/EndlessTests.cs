@@ -37,7 +37,7 @@ namespace Tests
             {
                 TestGame.RunUntil(() => Gameplay.isReady, 8f);
                 if (Segment() != seen.Last()) seen.Add(Segment());
-                else Game.Shoot();
+                else if (Game.Shoot()) Game.Wait(0.3f);
             }
             Assert.Equal(authored, seen.Take(3));
             Assert.DoesNotContain(seen[3], authored);
@@ -57,6 +57,18 @@ namespace Tests
             Assert.True(TestGame.RunUntil(() => Game.SceneName == "MainMenu", 3f));
             Game.Wait(2f);
             Assert.Equal(hits.ToString(), Game.Find("EndlessText").GetComponent<Text>().text);
+        }
+
+        [Fact]
+        public void QuittingMidRunKeepsTheBestHitCount()
+        {
+            TestGame.PlayLevel("EndlessButton");
+            Assert.True(Game.Shoot());
+            UnityEngine.Application.Quit();
+
+            TestGame.Restart();
+            TestGame.StartToMenu();
+            Assert.Equal("1", Game.Find("EndlessText").GetComponent<Text>().text);
         }
     }
 }

@@ -22,6 +22,7 @@ namespace Tests
         [Fact]
         public void TheBossPanelWaitsForItsAnimationAndTakesItsCountOfHits()
         {
+            TestGame.Manager.ApplicationSettings.IsMusicOn = false;
             TestGame.PlayLevel();
             for (int i = 0; i < 60 && Game.Find("BossModeAnimation") == null; i++)
             {
@@ -32,6 +33,9 @@ namespace Tests
             Assert.False(Gameplay.isReady);
             Assert.True(TestGame.RunUntil(() => Gameplay.isReady, 3f));
             Assert.Null(Game.Find("BossModeAnimation"));
+            Game.Wait(0.6f);
+            Assert.Equal(0f, Game.Find("Music").GetComponent<AudioSource>().volume);
+            Assert.Equal(0, Reports("EasyPeasy"));
 
             Assert.True(Game.Shoot());
             Game.Wait(0.1f);
@@ -40,9 +44,16 @@ namespace Tests
             Assert.Equal(1, items.Count(i => i.itemSprite.color != Color.white));
             Assert.Null(Game.Find("LevelCompleteView"));
 
+            Assert.Equal(0, Reports("Unstoppable"));
             Assert.True(Game.Shoot());
+            Assert.Equal(1, Reports("Unstoppable"));
+            Assert.Equal(1, Reports("EasyPeasy"));
             Assert.True(TestGame.RunUntil(() => Game.Find("LevelCompleteView") != null, 3f));
         }
+
+        private static int Reports(string achievement) =>
+            Common.Serialization.JsonSerializer.Deserialize<Common.Achievements.AchievementsProgressData>(PlayerPrefs.GetString("achievements_data"))
+                .AchievementsData.Find(a => a.AchievementName == achievement).ReportsCount;
 
         private static Level.LevelParameters Played()
         {

@@ -38,11 +38,14 @@ namespace Tests
         [Fact]
         public void WatchingTheReviveVideoRefillsTheBallsAndTheOfferComesOnlyOnce()
         {
+            TestGame.Manager.ApplicationSettings.IsMusicOn = false;
             Miss(3);
             Assert.True(TestGame.RunUntil(() => Game.Find("ReviveView") != null, 3f));
             Assert.True(Game.Click("ReviveButton"));
             Assert.True(TestGame.RunUntil(() => Game.Find("ReviveView") == null && Gameplay.isReady, 2f));
             Assert.Equal(3, BallsShown());
+            Game.Wait(0.6f);
+            Assert.Equal(0f, Game.Find("Music").GetComponent<UnityEngine.AudioSource>().volume);
 
             Miss(3);
             Assert.True(TestGame.RunUntil(() => Game.Find("LevelFailedView") != null, 3f));

@@ -72,8 +72,39 @@ namespace Tests
             Assert.True(Game.Click("NoThanksButton"));
 
             Assert.True(TestGame.RunUntil(() => Game.Find("LevelFailedView") != null, 5f));
+            Assert.Null(Game.Find("ReviveView"));
+            Game.Wait(6f);
             Assert.Equal(1u, TestGame.Manager.PlayerAccount.FailedLevelsCount);
+            Assert.Equal(10, TestGame.Manager.PlayerAccount.Currency);
             Assert.Equal(2u, TestGame.Manager.PlayerAccount.CurrentLevel);
+        }
+
+        [Fact]
+        public void TwoShotsInARowClearTheFirstSegmentsTwoGoals()
+        {
+            TestGame.StartToMenu();
+            TestGame.PlayLevel();
+
+            Assert.True(Game.Shoot());
+            Assert.True(Game.Shoot());
+            Game.Wait(1f);
+            Assert.NotNull(Game.Find("Point0"));
+        }
+
+        [Fact]
+        public void ABallLeavingThePainterExactlyAtItsZeroAngleTakesNoColour()
+        {
+            TestGame.StartToMenu();
+            TestGame.PlayLevel();
+            Game.Tap();
+            var ball = Game.BallInFlight();
+            var painter = Game.Find("Painter");
+            painter.transform.rotation = Quaternion.identity;
+            ball.transform.position = painter.transform.position + Vector3.right * 2f;
+            string tag = ball.tag;
+
+            EngineHost.Send(painter, "OnTriggerExit2D", ball.GetComponent<Collider2D>());
+            Assert.Equal(tag, ball.tag);
         }
 
         [Fact]

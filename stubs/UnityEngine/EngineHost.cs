@@ -248,6 +248,16 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Destroys every loaded object, as the engine does when the application quits.</summary>
+        internal static void Quit()
+        {
+            foreach (var gameObject in SceneObjects().Where(g => g.transform.parent == null).ToList())
+            {
+                DestroyNow(gameObject);
+            }
+            QuitRequested = true;
+        }
+
         /// <summary>Destroys everything and starts the clock again, for a fresh start in the same process.</summary>
         public static void Reset()
         {

@@ -154,8 +154,8 @@ namespace UnityEngine
         public static void Quit()
         {
             Debug.Log("Quit");
+            EngineHost.Quit();
             PlayerPrefs.Save();
-            EngineHost.QuitRequested = true;
         }
     }
 

@@ -187,9 +187,11 @@ namespace ColorSpin.UI
         {
             if (Target != null && Target.CancelButtonClicked != null)
             {
-                Target.CancelButtonClicked.Invoke(false);
+                ReviveViewData target = Target;
+                Hide();
+                target.CancelButtonClicked.Invoke(false);
                 AnalyticsSender.LogEvent(AnalyticsEvents.ReviveClose, AnalyticsParameters.LevelNumber,
-                    (int) Target.LevelFailedViewData.CurrentLevel);
+                    (int) target.LevelFailedViewData.CurrentLevel);
             }
         }
 
