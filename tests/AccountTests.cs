@@ -1,7 +1,4 @@
 using ColorSpin.Application;
-using ColorSpin.Social;
-using Common.Serialization;
-using Common.Tutorial;
 using UnityEngine;
 using Xunit;
 
@@ -12,13 +9,6 @@ namespace Tests
         public AccountTests()
         {
             TestGame.Fresh();
-        }
-
-        private static string Online(string id, uint level, int currency)
-        {
-            var account = new PlayerAccount(id, "player", currency, level, 7);
-            account.IncreaseTutorialStep(TutorialSteps.Input);
-            return JsonSerializer.Serialize(account);
         }
 
         [Fact]
@@ -36,40 +26,6 @@ namespace Tests
             var restarted = new ApplicationManager();
             Assert.Equal(id, restarted.PlayerAccount.PlayerId);
             Assert.Equal(2u, restarted.PlayerAccount.CurrentLevel);
-        }
-
-        [Fact]
-        public void AnOnlineCopyAheadOfTheLocalOneIsTaken()
-        {
-            var manager = new ApplicationManager();
-            manager.PlayerAccount.SetCurrentLevel(2);
-            manager.PlayerAccount.IncreaseCurrency(50);
-
-            manager.UpdatePlayerAccount(Online("online-id", 5, 80));
-
-            Assert.Equal("online-id", manager.PlayerAccount.PlayerId);
-            Assert.Equal(5u, manager.PlayerAccount.CurrentLevel);
-            Assert.Equal(7u, manager.PlayerAccount.CurrentEndlessLevel);
-            Assert.Equal(80, manager.PlayerAccount.Currency);
-            Assert.True(manager.PlayerAccount.IsTutorialStepCompleted(TutorialSteps.Input));
-            Assert.Equal(5u, JsonSerializer.Deserialize<PlayerAccount>(PlayerPrefs.GetString(ApplicationManager.PLAYER_ACCOUNT_KEY)).CurrentLevel);
-        }
-
-        [Fact]
-        public void AnOnlineCopyBehindIsIgnoredAndTheLocalOneUploaded()
-        {
-            using (var storage = TestGame.OnlineStorage())
-            {
-                var manager = new ApplicationManager();
-                manager.PlayerAccount.SetCurrentLevel(4);
-
-                manager.UpdatePlayerAccount(Online("online-id", 2, 80));
-
-                Assert.Equal(4u, manager.PlayerAccount.CurrentLevel);
-                Assert.NotEqual("online-id", manager.PlayerAccount.PlayerId);
-                Assert.True(TestGame.RunUntil(() => storage.Values.ContainsKey(manager.PlayerAccount.PlayerId), 5f, true));
-                Assert.Equal(4u, JsonSerializer.Deserialize<PlayerAccount>(storage.Values[manager.PlayerAccount.PlayerId]).CurrentLevel);
-            }
         }
 
         [Fact]

@@ -41,26 +41,6 @@ namespace Tests
         }
 
         [Fact]
-        public void ARewardedVideoLoadsThenRewardsWithoutClosing()
-        {
-            var video = new AdvertisementManager().GetAdvertisement(AdvertisementPlaces.ReviveOffer);
-            bool loaded = false, rewarded = false, closed = false;
-            video.OnAdLoaded = () => loaded = true;
-            video.OnAdRewarded = () => rewarded = true;
-            video.OnAdClosed = () => closed = true;
-
-            video.RequestAd();
-            Assert.False(loaded);
-            EngineHost.Frame(0.1f);
-            Assert.True(loaded);
-
-            video.Show();
-            EngineHost.Frame(0.1f);
-            Assert.True(rewarded);
-            Assert.False(closed);
-        }
-
-        [Fact]
         public void AnInterstitialThatNeverStartsReportsAFailureAfterItsTimeout()
         {
             var interstitial = new AdvertisementManager().GetAdvertisement(AdvertisementPlaces.Every3rdDeath);

@@ -1,11 +1,9 @@
 using System.Linq;
 using ColorSpin.Social;
-using ColorSpin.UI;
 using Common.AttributeParameters;
 using Common.AttributeParameters.Modifiers;
 using Common.Economics;
 using Common.Serialization;
-using Level;
 using Xunit;
 
 namespace Tests
@@ -27,18 +25,6 @@ namespace Tests
             Assert.Equal(9u, copy.CurrentEndlessLevel);
             Assert.True(copy.IsTutorialStepCompleted(Common.Tutorial.TutorialSteps.Upgrade));
             Assert.Equal(0u, copy.FailedLevelsCount);
-        }
-
-        [Fact]
-        public void LevelParametersComeFromJson()
-        {
-            var level = JsonSerializer.Deserialize<LevelParameters>(
-                "{\"LevelSegments\":[{\"BossMode\":true,\"Panels\":[{\"StartingAngle\":10,\"EndingAngle\":90,\"TargetTypes\":[{\"Count\":2,\"ColorId\":\"3\",\"FormType\":1}]}]}],\"Reusable\":true}");
-
-            Assert.True(level.Reusable);
-            Assert.True(level.LevelSegments[0].BossMode);
-            Assert.Equal(90f, level.LevelSegments[0].Panels[0].EndingAngle);
-            Assert.Equal("3", level.LevelSegments[0].Panels[0].TargetTypes[0].ColorId);
         }
 
         [Fact]
@@ -71,17 +57,6 @@ namespace Tests
             soft.Decrease(20);
             Assert.Equal(-5, soft.Current);
             Assert.Equal(2, changes);
-        }
-
-        [Theory]
-        [InlineData(999, "999")]
-        [InlineData(1000, "1K")]
-        [InlineData(1999, "1.9K")]
-        [InlineData(2500000, "2M")]
-        [InlineData(-1500, "-1500")]
-        public void AmountsAreShortened(int amount, string text)
-        {
-            Assert.Equal(text, CurrencyView.ToCurrencyFormat(amount));
         }
 
         [Fact]

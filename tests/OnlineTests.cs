@@ -20,7 +20,12 @@ namespace Tests
             TestGame.AssertNoExceptions();
         }
 
-        private static string Account(uint level) => JsonSerializer.Serialize(new PlayerAccount("player-1", "player", 40, level, 3));
+        private static string Account(uint level)
+        {
+            var account = new PlayerAccount("player-1", "player", 40, level, 3);
+            account.IncreaseTutorialStep(Common.Tutorial.TutorialSteps.Input);
+            return JsonSerializer.Serialize(account);
+        }
 
         [Fact]
         public void ASignedInPlayerTakesAnOnlineCopyThatIsAhead()
@@ -34,6 +39,9 @@ namespace Tests
 
                 Assert.Equal("player-1", TestGame.Manager.PlayerAccount.PlayerId);
                 Assert.Equal(40, TestGame.Manager.PlayerAccount.Currency);
+                Assert.Equal(3u, TestGame.Manager.PlayerAccount.CurrentEndlessLevel);
+                Assert.True(TestGame.Manager.PlayerAccount.IsTutorialStepCompleted(Common.Tutorial.TutorialSteps.Input));
+                Assert.Equal(4u, JsonSerializer.Deserialize<PlayerAccount>(UnityEngine.PlayerPrefs.GetString(ColorSpin.Application.ApplicationManager.PLAYER_ACCOUNT_KEY)).CurrentLevel);
                 Assert.Equal(0, UnityEngine.PlayerPrefs.GetInt("logout", 1));
             }
         }

@@ -46,7 +46,6 @@ namespace GooglePlayGames
 
         public ILocalUser localUser => this;
         public string id => playerId ?? string.Empty;
-        public string userName => playerId ?? string.Empty;
         public bool authenticated => playerId != null;
 
         public void Authenticate(Action<bool, string> callback)
@@ -122,7 +121,6 @@ namespace Com.Google.Android.Gms.Common.Api
 {
     public sealed class Status
     {
-        public int StatusCode { get; set; }
     }
 
     public sealed class GoogleApiClient

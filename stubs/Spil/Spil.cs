@@ -82,18 +82,13 @@ namespace SpilGames.Unity
         public void PlayVideo(string location, string rewardType)
         {
             Log("PlayVideo");
-            Later(() => OnAdFinished?.Invoke(new SpilAdFinishedResponse
-            {
-                type = enumAdType.RewardVideo.ToString(),
-                reason = "close",
-                reward = new SpilReward { currencyId = "extra", reward = 1 }
-            }));
+            Later(() => OnAdFinished?.Invoke(new SpilAdFinishedResponse { reward = new SpilReward() }));
         }
 
         public void ShowInterstitial(string location)
         {
             Log("ShowInterstitial");
-            Later(() => OnAdFinished?.Invoke(new SpilAdFinishedResponse { type = enumAdType.Interstitial.ToString(), reason = "close" }));
+            Later(() => OnAdFinished?.Invoke(new SpilAdFinishedResponse()));
         }
 
         public void ShowPrivacyPolicySettings() => Log("ShowPrivacyPolicySettings");
@@ -121,8 +116,6 @@ namespace SpilGames.Unity.Base.SDK
 
     public sealed class SpilAdFinishedResponse
     {
-        public string type;
-        public string reason;
         public SpilReward reward;
     }
 }
@@ -131,8 +124,6 @@ namespace SpilGames.Unity.DataObjects
 {
     public sealed class SpilReward
     {
-        public string currencyId;
-        public int reward;
     }
 }
 

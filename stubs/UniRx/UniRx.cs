@@ -9,9 +9,7 @@ namespace UniRx
 {
     public enum FrameCountType
     {
-        Update,
-        FixedUpdate,
-        EndOfFrame
+        Update
     }
 
     public interface IScheduler

@@ -206,10 +206,9 @@ namespace UnityEngine
 
     public sealed class TrailRenderer : Renderer
     {
-        /// <summary>How many times the trail was cleared.</summary>
-        public int clearCount;
-
-        public void Clear() => clearCount++;
+        public void Clear()
+        {
+        }
     }
 
     public sealed class ParticleSystem : Component

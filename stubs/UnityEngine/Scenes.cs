@@ -10,7 +10,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
     }
 }
 
@@ -25,13 +24,12 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
         private static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
-        private static Scene active = new Scene { name = string.Empty, buildIndex = -1 };
+        private static Scene active = new Scene { name = string.Empty };
         private static int pendingIndex = -1;
         private static int pendingDelay;
         private static AsyncOperation pendingOperation;
@@ -84,7 +82,7 @@ namespace UnityEngine.SceneManagement
             pendingIndex = -1;
             pendingOperation = null;
             EngineHost.UnloadScene();
-            active = new Scene { name = scenes[index].Key, buildIndex = index };
+            active = new Scene { name = scenes[index].Key };
             scenes[index].Value();
             if (operation != null) operation.isDone = true;
             sceneLoaded(active, LoadSceneMode.Single);
@@ -95,7 +93,7 @@ namespace UnityEngine.SceneManagement
             scenes.Clear();
             pendingIndex = -1;
             pendingOperation = null;
-            active = new Scene { name = string.Empty, buildIndex = -1 };
+            active = new Scene { name = string.Empty };
             sceneLoaded = (s, m) => { };
         }
     }

@@ -7,7 +7,6 @@ namespace UnityEngine.SocialPlatforms
 {
     public interface IUserProfile
     {
-        string userName { get; }
         string id { get; }
     }
 
@@ -43,7 +42,6 @@ namespace UnityEngine.SocialPlatforms
     internal sealed class NoSocialPlatform : ISocialPlatform, ILocalUser
     {
         public ILocalUser localUser => this;
-        public string userName => string.Empty;
         public string id => string.Empty;
         public bool authenticated => false;
         public void Authenticate(Action<bool, string> callback) => callback(false, "No social platform is active.");

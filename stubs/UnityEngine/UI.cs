@@ -7,8 +7,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     [Serializable]
@@ -28,21 +26,6 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach (var listener in listeners.ToArray()) listener();
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        private List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) => listeners.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => listeners.Remove(call);
-        public void RemoveAllListeners() => listeners.Clear();
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (var listener in listeners.ToArray()) listener(arg0);
         }
     }
 }
@@ -81,23 +64,7 @@ namespace UnityEngine.UI
 
     public sealed class Toggle : Behaviour
     {
-        [Serializable]
-        public sealed class ToggleEvent : UnityEvent<bool> { }
-
-        private bool value;
-
-        public ToggleEvent onValueChanged = new ToggleEvent();
-
-        public bool isOn
-        {
-            get { return value; }
-            set
-            {
-                if (this.value == value) return;
-                this.value = value;
-                onValueChanged.Invoke(value);
-            }
-        }
+        public bool isOn;
     }
 
     public sealed class ContentSizeFitter : Behaviour

@@ -55,11 +55,6 @@ namespace Common.FSM
             currentState = initialState;
         }
 
-        public TStatesType CurrentState
-        {
-            get { return currentState; }
-        }
-
         public void AddListener(TStateExecutor stateExecutor, TStatesType state)
         {
             executors[state] = stateExecutor;

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using ValviLix.UnityDatabase.Records;
@@ -13,11 +12,6 @@ namespace ValviLix.UnityDatabase.Tables
         public IEnumerable<TRecord> Records
         {
             get { return records; }
-        }
-
-        public override Type RecordType
-        {
-            get { return typeof(TRecord); }
         }
     }
 }

@@ -1,13 +1,11 @@
-using System;
 using UnityEngine;
 
 namespace ValviLix.UnityDatabase.Tables
 {
     /// <summary>
-    /// A table asset; RecordType names the records it holds.
+    /// A table asset, loaded from Resources under its type's name.
     /// </summary>
     public abstract class ScriptableObjectTable : ScriptableObject
     {
-        public abstract Type RecordType { get; }
     }
 }
