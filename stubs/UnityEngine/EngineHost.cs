@@ -239,10 +239,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Destroys every object not kept by the scene change, as a scene load does.</summary>
-        internal static void UnloadScene()
+        /// <summary>Destroys every object not kept by the scene change, as a scene load does; with
+        /// keptToo, the kept ones as well.</summary>
+        internal static void UnloadScene(bool keptToo = false)
         {
-            foreach (var gameObject in SceneObjects().Where(g => g.transform.parent == null && !g.keptOnLoad).ToList())
+            foreach (var gameObject in SceneObjects().Where(g => g.transform.parent == null && (keptToo || !g.keptOnLoad)).ToList())
             {
                 DestroyNow(gameObject);
             }
@@ -251,10 +252,7 @@ namespace UnityEngine
         /// <summary>Destroys every loaded object, as the engine does when the application quits.</summary>
         internal static void Quit()
         {
-            foreach (var gameObject in SceneObjects().Where(g => g.transform.parent == null).ToList())
-            {
-                DestroyNow(gameObject);
-            }
+            UnloadScene(true);
             QuitRequested = true;
         }
 
