@@ -54,5 +54,20 @@ namespace Tests
             Assert.True(failed);
             Assert.Null(interstitial.OnAdFailedToLoad);
         }
+
+        [Fact]
+        public void AShownInterstitialCancelsItsTimeoutAndCloses()
+        {
+            var interstitial = new AdvertisementManager().GetAdvertisement(AdvertisementPlaces.Every3rdDeath);
+            bool failed = false, closed = false;
+            interstitial.OnAdFailedToLoad = () => failed = true;
+            interstitial.OnAdClosed = () => closed = true;
+
+            interstitial.RequestAd();
+            interstitial.Show();
+            EngineHost.Run(8f, 0.1f);
+            Assert.True(closed);
+            Assert.False(failed);
+        }
     }
 }

@@ -44,11 +44,11 @@ namespace Tests
         }
 
         [Fact]
-        public void WithoutAPlayerSignInFailsAndTheStepEndsAtItsTimeout()
+        public void WithoutAPlayerSignInFailsAndTheStepEndsAtOnce()
         {
             float completedAt = InstallAndWait(new ApplicationInstaller());
 
-            Assert.InRange(completedAt, 9.9f, 10.5f);
+            Assert.InRange(completedAt, 2.9f, 3.5f);
             Assert.Equal(1, PlayerPrefs.GetInt("logout", 0));
             Assert.True(ContainerManager.Get<AdvertisementManager>().IsAvailable);
             Assert.True(ContainerManager.Get<IStoreManager>().IsInitialized);

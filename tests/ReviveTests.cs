@@ -60,6 +60,13 @@ namespace Tests
             Game.Wait(4f);
             Assert.Null(Game.Find("LevelFailedView"));
             Assert.True(TestGame.RunUntil(() => Game.Find("LevelFailedView") != null, 2f));
+
+            bool cancelled = false;
+            UnityEngine.EngineHost.Components<ColorSpin.UI.ReviveView>().Single().Show(new ColorSpin.UI.ReviveView.ReviveViewData(() => { },
+                _ => cancelled = true, new ColorSpin.UI.LevelFailedView.LevelFailedViewData(2, 3, 0, 3, 0)));
+            Game.Wait(1f);
+            Assert.False(cancelled);
+            Assert.Equal("04", Game.Find("Timer").GetComponent<UnityEngine.UI.Text>().text);
         }
 
         [Fact]

@@ -1,8 +1,8 @@
 // Stand-in for the publisher's SDK (namespaces SpilGames.Unity...): privacy-policy status raised once
-// after start; banner and rewarded-video requests answered OnAdAvailable on a later frame; a played
-// video finishes with a reward, an interstitial without; remote config read from the JSON file named
-// by the SPIL_REMOTE_CONFIG setting (none: empty); tracking and analytics events logged. Every call
-// is logged (with GAME_LOG set) and kept in Spil.Calls.
+// after start; banner and rewarded-video requests answered OnAdAvailable on a later frame; a shown ad
+// starts and finishes on a later frame, a video with a reward, an interstitial without; remote config
+// read from the JSON file named by the SPIL_REMOTE_CONFIG setting (none: empty); tracking and
+// analytics events logged. Every call is logged (with GAME_LOG set) and kept in Spil.Calls.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -28,6 +28,7 @@ namespace SpilGames.Unity
         public event Action<bool> OnPrivacyPolicyStatus;
         public event Action<enumAdType> OnAdAvailable;
         public event Action<enumAdType> OnAdNotAvailable;
+        public event Action<enumAdType> OnAdStarted;
         public event Action<SpilAdFinishedResponse> OnAdFinished;
         public event Action OnFirebaseRemoteConfigUpdated;
 
@@ -82,13 +83,19 @@ namespace SpilGames.Unity
         public void PlayVideo(string location, string rewardType)
         {
             Log("PlayVideo");
-            Later(() => OnAdFinished?.Invoke(new SpilAdFinishedResponse { reward = new SpilReward() }));
+            Later(() => Play(new SpilAdFinishedResponse { type = enumAdType.RewardVideo, reward = new SpilReward() }));
         }
 
         public void ShowInterstitial(string location)
         {
             Log("ShowInterstitial");
-            Later(() => OnAdFinished?.Invoke(new SpilAdFinishedResponse()));
+            Later(() => Play(new SpilAdFinishedResponse { type = enumAdType.Interstitial }));
+        }
+
+        private void Play(SpilAdFinishedResponse response)
+        {
+            OnAdStarted?.Invoke(response.type);
+            OnAdFinished?.Invoke(response);
         }
 
         public void ShowPrivacyPolicySettings() => Log("ShowPrivacyPolicySettings");
@@ -116,6 +123,7 @@ namespace SpilGames.Unity.Base.SDK
 
     public sealed class SpilAdFinishedResponse
     {
+        public enumAdType type;
         public SpilReward reward;
     }
 }

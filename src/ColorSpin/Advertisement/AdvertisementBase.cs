@@ -90,9 +90,9 @@ namespace ColorSpin.Advertisement
 
         protected void HandleAdsClosed(SpilAdFinishedResponse response)
         {
-            // A finish without a reward counts as closed; one with a reward goes to OnAdRewarded
-            // instead.
-            if (OnAdClosed != null && response.reward == null)
+            // A finish of this ad's type without a reward counts as closed; one with a reward goes
+            // to OnAdRewarded instead.
+            if (OnAdClosed != null && response.reward == null && response.type == adType)
             {
                 OnAdClosed();
                 OnAdClosed = null;
@@ -101,7 +101,7 @@ namespace ColorSpin.Advertisement
 
         protected void HandleAdsRewarded(SpilAdFinishedResponse response)
         {
-            if (OnAdRewarded != null && response.reward != null)
+            if (OnAdRewarded != null && response.reward != null && response.type == adType)
             {
                 OnAdRewarded();
                 OnAdRewarded = null;

@@ -19,12 +19,12 @@ namespace ColorSpin.Advertisement
             Spil.Instance.OnAdNotAvailable += HandleAdsFailedToLoad;
             Spil.Instance.OnAdFinished += HandleAdsClosed;
             Spil.Instance.OnAdFinished += HandleAdsRewarded;
+            Spil.Instance.OnAdStarted += HandleAdsStarted;
         }
 
         public override void RequestAd()
         {
-            // The timeout is cancelled once the ad starts, but HandleAdsStarted is not subscribed
-            // in this class.
+            // The timeout is cancelled once the ad starts.
             OnAdStarted = delegate
             {
                 if (disposable != null)

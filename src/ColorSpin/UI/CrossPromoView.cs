@@ -34,13 +34,13 @@ namespace ColorSpin.UI
 
         private void OnEnable()
         {
+            // Removing first keeps the handler from being added twice.
+            videoPlayer.loopPointReached -= OnLoopPointReached;
+            videoPlayer.loopPointReached += OnLoopPointReached;
+
             if (firstLaunch)
             {
                 firstLaunch = false;
-
-                // Removing first keeps the handler from being added twice.
-                videoPlayer.loopPointReached -= OnLoopPointReached;
-                videoPlayer.loopPointReached += OnLoopPointReached;
 
                 currentIndex = UnityEngine.PlayerPrefs.GetInt(CURRENT_PROMO_INDEX, 0);
 
@@ -82,7 +82,7 @@ namespace ColorSpin.UI
             if (showDisposable != null) showDisposable.Dispose();
 
             // The callback runs after loading, so it checks currentData again before using it.
-            VideoLoader.Load(currentData.VideoURL, (url) =>
+            showDisposable = VideoLoader.Load(currentData.VideoURL, (url) =>
             {
                 if(currentData != null && !string.IsNullOrEmpty(currentData.VideoURL))
                 {

@@ -22,6 +22,8 @@ namespace ColorSpin.UI
 
         private List<GoalProgressItemView> progressItems = new List<GoalProgressItemView>();
 
+        private System.IDisposable progressDisposable;
+
         #endregion
 
         #region Methods
@@ -56,8 +58,16 @@ namespace ColorSpin.UI
             }
 
             // Polls CurrentHits every frame because it is a plain field with no change event. It
-            // also fires once at subscribe time, which plays the sound once on Show.
-            Target.ObserveEveryValueChanged(t => t.CurrentHits).Subscribe(_ => OnProgressChanged());
+            // also fires once at subscribe time, which plays the sound once on Show. The polling of
+            // an earlier Show stops first, and all of it stops when the view is destroyed.
+            progressDisposable?.Dispose();
+            progressDisposable = Target.ObserveEveryValueChanged(t => t.CurrentHits).Subscribe(_ => OnProgressChanged());
+        }
+
+        protected override void OnDestroy()
+        {
+            progressDisposable?.Dispose();
+            base.OnDestroy();
         }
 
         private void OnProgressChanged()

@@ -31,6 +31,8 @@ namespace ColorSpin.UI
         [SerializeField]
         private GameObject levelCompleteSprite;
 
+        private readonly CompositeDisposable disposables = new CompositeDisposable();
+
         #endregion
 
         #region Methods
@@ -51,12 +53,20 @@ namespace ColorSpin.UI
             nextLevelText.text = string.Format(Target.CurrentLevel + 1 >= 10 ? "{0}" : "0{0}", Target.CurrentLevel + 1);
 
             // The data has no change events, so each property is polled every frame. Each
-            // subscription also fires once straight away.
-            Target.ObserveEveryValueChanged(t => t.CurrentProgress).Subscribe(_ => OnValueChanged());
-            Target.ObserveEveryValueChanged(t => t.BallsLeft).Subscribe(_ => OnValueChanged());
-            Target.ObserveEveryValueChanged(t => t.HitGoals).Subscribe(_ => OnHitGoalsChanged());
+            // subscription also fires once straight away. The polling of an earlier Show stops
+            // first, and all of it stops when the view is destroyed.
+            disposables.Clear();
+            disposables.Add(Target.ObserveEveryValueChanged(t => t.CurrentProgress).Subscribe(_ => OnValueChanged()));
+            disposables.Add(Target.ObserveEveryValueChanged(t => t.BallsLeft).Subscribe(_ => OnValueChanged()));
+            disposables.Add(Target.ObserveEveryValueChanged(t => t.HitGoals).Subscribe(_ => OnHitGoalsChanged()));
 
             OnValueChanged();
+        }
+
+        protected override void OnDestroy()
+        {
+            disposables.Dispose();
+            base.OnDestroy();
         }
 
         private void OnValueChanged()

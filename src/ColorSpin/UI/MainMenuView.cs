@@ -133,6 +133,8 @@ namespace ColorSpin.UI
         private void HideMenuAds()
         {
             if (bottomMenuBanner != null) {
+                // A banner still loading is not shown over what comes next.
+                bottomMenuBanner.OnAdLoaded = null;
                 bottomMenuBanner.Hide();
             }
         }

@@ -57,8 +57,8 @@ namespace ColorSpin.UI
         {
             base.Show(target);
 
-            // Each Show adds two more observers to the same composite; nothing removes the earlier
-            // ones, so repeated Show calls stack subscriptions.
+            // The observers of an earlier Show are dropped first, so one pair follows the account.
+            disposables.Clear();
             disposables.Add(Target.ObserveEveryValueChanged<Social.PlayerAccount, uint>(t => t.CurrentLevel)
                 .Subscribe(_ => currentLevelText.DOText(GetLevelText(Target.CurrentLevel), ANIOMATION_DURATION)));
             disposables.Add(Target.ObserveEveryValueChanged<Social.PlayerAccount, uint>(t => t.CurrentEndlessLevel)
@@ -88,9 +88,8 @@ namespace ColorSpin.UI
 
         public override void Hide()
         {
-            // A disposed CompositeDisposable disposes anything added later at once, so observers
-            // added by a later Show do not stay alive.
-            disposables.Dispose();
+            // Clear keeps the composite usable, so a later Show adds observers that stay alive.
+            disposables.Clear();
             base.Hide();
         }
 

@@ -91,6 +91,7 @@ namespace ColorSpin.UI
 
         public override void Show(ReviveViewData target)
         {
+            timerValue = fullTimer;
             // Pads with a leading zero below 10 seconds, so 5 shows "05".
             timer.text = string.Format((timerValue < 10 ? "0{0}" : "{0}"), (int) fullTimer);
             timerImage.fillAmount = 1;

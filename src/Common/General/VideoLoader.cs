@@ -9,6 +9,7 @@ namespace Common.General
     /// <summary>
     /// Downloads a video once into a cache under the persistent data path and calls back, on the
     /// main thread, with the local file's URL; a cached file is used without downloading.
+    /// Disposing the returned handle drops the callback of a download still under way.
     /// </summary>
     public static class VideoLoader
     {
@@ -16,11 +17,11 @@ namespace Common.General
 
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
-        public static void Load(string url, Action<string> onLoaded)
+        public static IDisposable Load(string url, Action<string> onLoaded)
         {
             if (string.IsNullOrEmpty(url))
             {
-                return;
+                return UniRx.Disposable.Empty;
             }
 
             string folder = Path.Combine(Application.persistentDataPath, CACHE_FOLDER);
@@ -28,9 +29,10 @@ namespace Common.General
             if (File.Exists(path))
             {
                 onLoaded(new Uri(path).AbsoluteUri);
-                return;
+                return UniRx.Disposable.Empty;
             }
 
+            bool cancelled = false;
             Task.Run(async () =>
             {
                 try
@@ -38,13 +40,20 @@ namespace Common.General
                     byte[] data = await client.GetByteArrayAsync(url);
                     Directory.CreateDirectory(folder);
                     File.WriteAllBytes(path, data);
-                    UniRx.Scheduler.MainThread.Schedule(() => onLoaded(new Uri(path).AbsoluteUri));
+                    UniRx.Scheduler.MainThread.Schedule(() =>
+                    {
+                        if (!cancelled)
+                        {
+                            onLoaded(new Uri(path).AbsoluteUri);
+                        }
+                    });
                 }
                 catch (Exception exception)
                 {
                     UniRx.Scheduler.MainThread.Schedule(() => Debug.LogWarning(string.Format("Video {0} isn't loaded: {1}", url, exception.Message)));
                 }
             });
+            return UniRx.Disposable.Create(() => cancelled = true);
         }
 
         private static string CacheName(string url)

@@ -50,6 +50,7 @@ namespace ColorSpin.Application.Install.States
                 else
                 {
                     PlayerPrefs.SetInt("logout", 1);
+                    StateComplete.Invoke();
                 }
 
                 if (!string.IsNullOrEmpty(error))
