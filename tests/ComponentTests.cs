@@ -183,8 +183,17 @@ namespace Tests
             Assert.Equal(5f, speed, 0);
             Assert.Equal(0, completed);
             Run(0.6f);
+            Run(0.5f);
             Assert.Equal(10f, speed);
-            Assert.True(completed > 0);
+            Assert.Equal(1, completed);
+
+            acceleration.Init(10f, 4f, 1f);
+            Run(0.5f);
+            Assert.Equal(7f, speed, 0);
+            Assert.Equal(1, completed);
+            Run(0.6f);
+            Assert.Equal(4f, speed);
+            Assert.Equal(2, completed);
 
             var body = Make("Body", typeof(Rigidbody)).AddComponent<DirectedForceComponent>();
             body.Init(new AccelerationModel(4f), Vector3.right);
@@ -231,9 +240,15 @@ namespace Tests
             Assert.Equal(5f, controller.Speed);
             accelerations.Accelerate(other.transform, 1f);
             Assert.Equal(10f, controller.Speed);
+            var replacement = new Controller { Speed = 3f };
+            accelerations.RegisterAccelerationController(replacement, other.transform);
             accelerations.DeregisterAccelerationController(controller);
             accelerations.Accelerate(other.transform, 1f);
             Assert.Equal(10f, controller.Speed);
+            Assert.Equal(6f, replacement.Speed);
+            accelerations.DeregisterAccelerationController(replacement);
+            accelerations.Accelerate(other.transform, 1f);
+            Assert.Equal(6f, replacement.Speed);
         }
 
         [Fact]

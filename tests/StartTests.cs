@@ -47,8 +47,10 @@ namespace Tests
             Assert.True(ShootUntil(() => Game.Find("LevelCompleteView") != null));
             Assert.Equal(2u, TestGame.Manager.PlayerAccount.CurrentLevel);
             Assert.Equal(10, TestGame.Manager.PlayerAccount.Currency);
-            Assert.Contains("\"AchievementName\":\"Private\",\"AchievementId\":\"ACHIEVEMENT_ID_PRIVATE\",\"GoalReports\":1,\"ReportsCount\":1,\"Achieved\":true",
-                UnityEngine.PlayerPrefs.GetString("achievements_data"));
+            var shots = Common.Serialization.JsonSerializer.Deserialize<Common.Achievements.AchievementsProgressData>(
+                UnityEngine.PlayerPrefs.GetString("achievements_data")).AchievementsData.Find(a => a.AchievementName == "Private");
+            Assert.True(shots.ReportsCount >= 2);
+            Assert.False(shots.Achieved);
             Assert.True(TestGame.RunUntil(() => Game.Find("CurrentLevel")?.GetComponent<UnityEngine.UI.Text>().text == "02", 10f));
 
             TestGame.Restart();

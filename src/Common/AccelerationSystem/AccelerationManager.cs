@@ -71,8 +71,11 @@ namespace Common.AccelerationSystem
 
         public void RegisterAccelerationController(IAccelerationController accelerationController, Transform target)
         {
-            // Re-registering a transform replaces its controller, but the old controller's reverse
-            // entry is kept.
+            // Re-registering a transform replaces its controller and drops the old controller's
+            // reverse entry, so deregistering the old one leaves the new mapping in place.
+            IAccelerationController previousController;
+            if (accelerationControllers.TryGetValue(target, out previousController))
+                accelerationTransforms.Remove(previousController);
             accelerationControllers[target] = accelerationController;
             accelerationTransforms[accelerationController] = target;
         }

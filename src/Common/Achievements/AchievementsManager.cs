@@ -83,12 +83,12 @@ namespace Common.Achievements
 
             data.ReportsCount++;
 
-            if (data.ReportsCount >= data.GoalReports)
+            // A completion reached while signed out is not marked achieved, so the first report
+            // after sign-in sends it.
+            if (data.ReportsCount >= data.GoalReports && Social.localUser.authenticated)
                 data.Achieved = true;
 
-            // A completion reached while signed out is saved but never sent, since Achieved blocks
-            // any later report.
-            if (data.Achieved && Social.localUser.authenticated)
+            if (data.Achieved)
             {
                 var id = data.AchievementId;
                 Social.ReportProgress(id, 100, (success) =>
@@ -120,15 +120,15 @@ namespace Common.Achievements
         {
             var gameAchievements = new List<IGameAchievement>();
             var achCount = achievements.Count();
-            var achdCount = achievementDescriptions.Count();
 
-            // just cut off items
+            // Each achievement takes the description of its own id; one without a description is
+            // left out.
             for (int i = 0; i < achCount; i++)
             {
-                if (i < achdCount)
+                var achievement = achievements.ElementAt(i);
+                var achievementDescription = achievementDescriptions.FirstOrDefault(d => d.id == achievement.id);
+                if (achievementDescription != null)
                 {
-                    var achievement = achievements.ElementAt(i);
-                    var achievementDescription = achievementDescriptions.ElementAt(i);
                     var rewardCollected = false;
 
                     var gameAchievement = achievementBuilder.Build(achievement,

@@ -35,12 +35,12 @@ namespace Common.Components
                 timer += Time.deltaTime;
                 interpolatedSpeed = Mathf.Lerp(current, targetSpeed, timer * accelerationSpeed);
                 SpeedChanged(interpolatedSpeed);
-                // Mathf.Lerp clamps at targetSpeed, so once reached this fires every frame and
-                // raises AccelerationComplete repeatedly until Deinit. When target is below
-                // current the condition is true on the first frame.
-                if (interpolatedSpeed >= targetSpeed) 
+                // The target is reached when the interpolation parameter reaches 1, whether the
+                // speed rises or falls; the updater stops then, so AccelerationComplete fires once.
+                if (timer * accelerationSpeed >= 1f)
                 {
                     current = targetSpeed;
+                    updater.Dispose();
                     AccelerationComplete();
                 }
             });

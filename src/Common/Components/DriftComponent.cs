@@ -29,8 +29,10 @@ namespace Common.Components
             velocityLeft = leftWheelEffect.velocityOverLifetime;
             velocityRight = rightWheelEffect.velocityOverLifetime;
             // The inspector-set speed multiplier serves as the maximum; the minimum is that times
-            // minSpeedVelocityPercent, e.g. 6 * 0.33 = 1.98.
-            maxVelocity = velocityLeft.speedModifierMultiplier;
+            // minSpeedVelocityPercent, e.g. 6 * 0.33 = 1.98. It is read on the first enable only,
+            // since SmoothTilt lowers the multiplier while drifting.
+            if (maxVelocity == 0f)
+                maxVelocity = velocityLeft.speedModifierMultiplier;
             minVelocity = maxVelocity * minSpeedVelocityPercent;
             emissionLeft.enabled = false;
             emissionRight.enabled = false;
@@ -53,9 +55,8 @@ namespace Common.Components
             // zero.
             float percent = (accelerationModel.CurrentSpeed - accelerationModel.MinSpeed) / (accelerationModel.MaxSpeed - accelerationModel.MinSpeed);
             float velocity = minVelocity + (maxVelocity - minVelocity) * percent;
-            // Yaw change since the last call; wrapping across 0/360 degrees gives a jump near 360
-            // that also counts as turning.
-            float tmpAngle = lastAngle.y - targetTransform.localEulerAngles.y;
+            // Yaw change since the last call, taken the short way across 0/360 degrees.
+            float tmpAngle = Mathf.DeltaAngle(targetTransform.localEulerAngles.y, lastAngle.y);
             // Smoke is emitted only while the turn exceeds the threshold angle from the trail
             // base.
             if (Mathf.Abs(tmpAngle) > angle)

@@ -45,11 +45,8 @@ namespace Common.Components
 				updater.Dispose();
 			}
 
-			// Here lastAngle becomes the euler form of this first tilt, not the target's angle, so
-			// the first SmoothTilt compares against it.
-			var yAngle = -(lastAngle.y - targetTransform.localEulerAngles.y)*tiltAngle;
-			var target = Quaternion.Euler(0, yAngle, 0);
-			lastAngle = target.eulerAngles;
+			// The first SmoothTilt compares against the target's angle now, so it starts level.
+			lastAngle = targetTransform.localEulerAngles;
 
 			updater = Observable.EveryLateUpdate().Subscribe(_ => SmoothTilt());
 		}
@@ -66,7 +63,7 @@ namespace Common.Components
 		{
 			// The change in the target's yaw since the last frame, times tiltAngle, gives the
 			// tilt, e.g. a 1 degree turn with tiltAngle 10 tilts 10 degrees the other way.
-			var yAngle = -(lastAngle.y - targetTransform.localEulerAngles.y)*tiltAngle;
+			var yAngle = -Mathf.DeltaAngle(targetTransform.localEulerAngles.y, lastAngle.y)*tiltAngle;
 			var target = Quaternion.Euler(0, yAngle, 0);
 			// Lerp eases toward the tilt at a rate of speed per second instead of snapping.
 			transform.localRotation = Quaternion.Lerp(transform.localRotation, target, Time.deltaTime * speed);

@@ -60,9 +60,8 @@ namespace Common.Components
 
 		protected virtual void SmoothTilt()
 		{
-			// The raw euler difference jumps by about 360 when yaw wraps past 0, which also counts
-			// as a turn here.
-			var angleOffset = lastAngle.y - targetTransform.localEulerAngles.y;
+			// The yaw change is taken the short way across 0/360 degrees.
+			var angleOffset = Mathf.DeltaAngle(targetTransform.localEulerAngles.y, lastAngle.y);
 			// A yaw change of at least angle degrees in one frame counts as turning and eases the
 			// object toward depth on local y; otherwise it eases back to the origin.
 			if (Mathf.Abs(angleOffset) >= angle)

@@ -37,6 +37,9 @@ namespace Common.DamageSystem
 
         public void RegisterDestroyableController(IDestroyableController destroyableController, Transform target)
         {
+            IDestroyableController previousController;
+            if (destroyableControllers.TryGetValue(target, out previousController))
+                destroyableTransforms.Remove(previousController);
             destroyableControllers[target] = destroyableController;
             destroyableTransforms[destroyableController] = target;
         }
