@@ -138,7 +138,7 @@ public sealed class ConeDrawer : MonoBehaviour {
     // top cap
     uvs[index++] = new Vector2(0.5f, 0.5f);
     for (; index <= nbSides * 2 + 1; index++) {
-      float angle = index / (float)nbSides * pi2;
+      float angle = (index - nbSides - 1) / (float)nbSides * pi2;
       uvs[index] = new Vector2(Mathf.Cos(angle) * .5f + .5f, Mathf.Sin(angle) * .5f + .5f);
     }
 

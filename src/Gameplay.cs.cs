@@ -161,11 +161,12 @@ public class Gameplay : MonoBehaviour
                 else
                 {
                     int ruleIndex = -1;
+                    int ruleLevel;
                     // Only columns before the upper bound are scanned, so the last column of row 0
                     // is never matched as a level number.
                     for(int i = 0; i <rules.GetUpperBound(1); i++)
                     {
-                        if(int.TryParse(rules[0,i], out ruleIndex) && ruleIndex == currentLevel)
+                        if(int.TryParse(rules[0,i], out ruleLevel) && ruleLevel == currentLevel)
                         {
                             ruleIndex = i;
                             break;
@@ -179,7 +180,8 @@ public class Gameplay : MonoBehaviour
                         level = (levels.FirstOrDefault(l => l.LevelIndex == levelIndex));
                     }
 
-                    for (int i = 0; i < level.LevelParameters.LevelSegments.Length; i++)
+                    // A level listed nowhere keeps no record here and falls back to the first below.
+                    for (int i = 0; level != null && i < level.LevelParameters.LevelSegments.Length; i++)
                     {
                         var segment = level.LevelParameters.LevelSegments[i];
                         for (int j = 0; j < segment.Panels.Length; j++)
@@ -224,7 +226,9 @@ public class Gameplay : MonoBehaviour
         if (level == null)
             level = levels.FirstOrDefault();
             
-        levelParameters = level.LevelParameters;
+        // The rotations are scaled in place below, so a copy is played and the shared record is
+        // not scaled again when the level is played again.
+        levelParameters = JsonSerializer.Deserialize<LevelParameters>(JsonSerializer.Serialize(level.LevelParameters));
         currentSegment = levelParameters.LevelSegments.FirstOrDefault();
         ballBody = ball.GetComponent<Rigidbody2D>();
         levelProgressViewData = new LevelProgressViewData(currentLevel, levelParameters.LevelSegments.Count());
@@ -298,10 +302,9 @@ public class Gameplay : MonoBehaviour
         // Input is accepted only while a segment is ready and the game is not paused.
         if (Input.GetMouseButtonDown(0) && isReady && Time.timeScale>0f)
         {
-            // Taps in the top 30% of the display are ignored. For example, at a height of 1920 any
-            // tap with y above 1344 does not launch. The height comes from the display resolution,
-            // not the window size.
-            if (Input.mousePosition.y > Screen.currentResolution.height - Screen.currentResolution.height * 0.3f)
+            // Taps in the top 30% of the window are ignored. For example, at a height of 1920 any
+            // tap with y above 1344 does not launch.
+            if (Input.mousePosition.y > Screen.height - Screen.height * 0.3f)
                 return;
             if (tapLabel.activeSelf)
             {
@@ -356,8 +359,8 @@ public class Gameplay : MonoBehaviour
                 segmentBalls[i].SetActive(i < ballCount);
             }
 
-            // Rotation limits are multiplied in place on the segment data by the global difficulty
-            // factors before the rotators are initialised.
+            // Rotation limits are multiplied in place on the played copy of the segment data by the
+            // global difficulty factors before the rotators are initialised.
             currentSegment.PointerRotation.MinimalAngularVelocity *= globalSettings.PointerRotation;
             currentSegment.PointerRotation.MaximalAngularVelocity *= globalSettings.PointerRotation;
             currentSegment.PainterRotation.MinimalAngularVelocity *= globalSettings.PainterRotation;
@@ -605,6 +608,8 @@ public class Gameplay : MonoBehaviour
         if (currentSegment == null)
         {
             ShowFinishScreen(true);
+            // Balls still in flight after the win are no longer misses.
+            finished = true;
             SpilTracking.LevelComplete(currentLevel.ToString()).Track();
         }
         else

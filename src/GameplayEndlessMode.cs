@@ -10,6 +10,7 @@ using Container;
 using DG.Tweening;
 using Level;
 using Common.Achievements;
+using Common.Serialization;
 using ColorSpin.UI;
 using static ColorSpin.UI.LevelProgressView;
 using Data.Records;
@@ -288,12 +289,12 @@ public class GameplayEndlessMode : Gameplay
             targetEndlessLevel != null &&
             currentLevel <= targetEndlessLevel.LevelParameters.LevelSegments.Count())
         {
-            this.levelParameters = targetEndlessLevel.LevelParameters;
+            this.levelParameters = JsonSerializer.Deserialize<LevelParameters>(JsonSerializer.Serialize(targetEndlessLevel.LevelParameters));
             this.currentSegment = this.levelParameters.LevelSegments[currentLevel - 1];
         }
         else
         {
-            this.levelParameters = Database.RuntimeInstance.GetTable<LevelRecord>().Records.Random().LevelParameters;
+            this.levelParameters = JsonSerializer.Deserialize<LevelParameters>(JsonSerializer.Serialize(Database.RuntimeInstance.GetTable<LevelRecord>().Records.Random().LevelParameters));
             this.currentSegment = this.levelParameters.LevelSegments
                 .Where(s => !s.BossMode)
                 .Random();
@@ -312,8 +313,7 @@ public class GameplayEndlessMode : Gameplay
                     {
                         goalId = Mathf.Clamp(goalId, 0, goalsRecords.Count());
                     }
-                    // Writes into the shared segment taken from the database record, so the change
-                    // persists for later uses of that record.
+                    // Writes into the copy of the record's segment, so the record keeps its form types.
                     panel.TargetTypes[j].FormType = goalId;
                 }
             }

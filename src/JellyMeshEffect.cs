@@ -124,10 +124,10 @@ public class JellyMeshEffect : MonoBehaviour
 
     public void Disturb(Vector3 forceSource, JellySettings jellySettings, float sourceSize = 0f, int settingsIndex = 0)
     {
-        // The settingsIndex overload reads settingsList[settingsIndex] again, replacing the
-        // settings just passed.
-        settings = jellySettings;
+        // The settingsIndex overload reads settingsList[settingsIndex], so the passed settings are
+        // set after it.
         Disturb(forceSource, sourceSize, settingsIndex);
+        settings = jellySettings;
     }
     
     public void Disturb(Vector3 forceSource, float sourceSize = 0f, int settingsIndex = 0)

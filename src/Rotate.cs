@@ -6,9 +6,11 @@ public class Rotate : MonoBehaviour {
 	private Level.RotationParameters rotationParameters;
 
 	private float phase;
+	private float initTime;
 
 	public void Init (Level.RotationParameters rotationParameters) {
 		phase = 0;
+		initTime = Time.time;
 		this.rotationParameters = rotationParameters;
 	}
 
@@ -17,9 +19,9 @@ public class Rotate : MonoBehaviour {
 		if (this.rotationParameters.RotationPeriod == 0) {
 			phase = this.rotationParameters.StartingPhase;
 		} else {
-			// Phase grows by pi every RotationPeriod seconds, so speed goes from min to max and
-			// back in 2 × RotationPeriod.
-			phase = this.rotationParameters.StartingPhase + Mathf.PI * Time.time / this.rotationParameters.RotationPeriod;
+			// Phase grows by pi every RotationPeriod seconds from Init, so speed goes from min to
+			// max and back in 2 × RotationPeriod.
+			phase = this.rotationParameters.StartingPhase + Mathf.PI * (Time.time - initTime) / this.rotationParameters.RotationPeriod;
 		}
 		float angularVelocity  = Mathf.Lerp 
 							(

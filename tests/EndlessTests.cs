@@ -23,11 +23,19 @@ namespace Tests
             (Level.LevelSegment)typeof(Gameplay).GetField("currentSegment", BindingFlags.Instance | BindingFlags.NonPublic)
                 .GetValue(Game.Find("Gameplay").GetComponent<Gameplay>());
 
+        private static string Json<T>(T data) => Common.Serialization.JsonSerializer.Serialize(data);
+
+        private static string Records() =>
+            Json(ValviLix.UnityDatabase.Database.RuntimeInstance.GetTable<Data.Records.EndlessModeLevelRecord>().Records.Select(r => r.LevelParameters).ToList()) +
+            Json(ValviLix.UnityDatabase.Database.RuntimeInstance.GetTable<Data.Records.LevelRecord>().Records.Select(r => r.LevelParameters).ToList());
+
         [Fact]
         public void AuthoredSegmentsComeInOrderThenRandomOnesAndTheBestHitCountIsSaved()
         {
             var authored = ValviLix.UnityDatabase.Database.RuntimeInstance.GetTable<Data.Records.EndlessModeLevelRecord>()
                 .Records.First().LevelParameters.LevelSegments;
+            var records = Records();
+            TestGame.Manager.GlobalSettings.PanelRotation = 2f;
             TestGame.PlayLevel("EndlessButton");
             Assert.IsType<GameplayEndlessMode>(Game.Find("Gameplay").GetComponent<Gameplay>());
             Assert.Equal(ColorSpinApplication.GameModes.Endless, TestGame.Manager.CurrentMode);
@@ -39,9 +47,10 @@ namespace Tests
                 if (Segment() != seen.Last()) seen.Add(Segment());
                 else if (Game.Shoot()) Game.Wait(0.3f);
             }
-            Assert.Equal(authored, seen.Take(3));
-            Assert.DoesNotContain(seen[3], authored);
+            Assert.Equal(authored.Select(s => Json(s.Panels)), seen.Take(3).Select(s => Json(s.Panels)));
+            Assert.DoesNotContain(Json(seen[3].Panels), authored.Select(s => Json(s.Panels)));
             Assert.False(seen[3].BossMode);
+            Assert.Equal(records, Records());
 
             int hits = int.Parse(Game.Find("HitGoals").GetComponent<Text>().text);
             for (int i = 0; i < 3; i++)

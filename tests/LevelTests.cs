@@ -19,17 +19,22 @@ namespace Tests
             TestGame.AssertNoExceptions();
         }
 
-        [Fact]
-        public void TheBossPanelWaitsForItsAnimationAndTakesItsCountOfHits()
+        private static void ShootToTheBoss()
         {
-            TestGame.Manager.ApplicationSettings.IsMusicOn = false;
-            TestGame.PlayLevel();
             for (int i = 0; i < 60 && Game.Find("BossModeAnimation") == null; i++)
             {
                 TestGame.RunUntil(() => Gameplay.isReady || Game.Find("BossModeAnimation") != null, 8f);
                 if (Game.Find("BossModeAnimation") == null) Game.Shoot();
             }
             Assert.True(TestGame.RunUntil(() => Game.Find("PanelGoal(Clone)") != null, 3f));
+        }
+
+        [Fact]
+        public void TheBossPanelWaitsForItsAnimationAndTakesItsCountOfHits()
+        {
+            TestGame.Manager.ApplicationSettings.IsMusicOn = false;
+            TestGame.PlayLevel();
+            ShootToTheBoss();
             Assert.False(Gameplay.isReady);
             Assert.True(TestGame.RunUntil(() => Gameplay.isReady, 3f));
             Assert.Null(Game.Find("BossModeAnimation"));
@@ -51,6 +56,44 @@ namespace Tests
             Assert.True(TestGame.RunUntil(() => Game.Find("LevelCompleteView") != null, 3f));
         }
 
+        [Fact]
+        public void ABallStillFlyingWhenTheLevelIsWonIsNoMiss()
+        {
+            TestGame.Manager.PlayerAccount.SetCurrentLevel(2);
+            TestGame.PlayLevel();
+            ShootToTheBoss();
+            Assert.True(TestGame.RunUntil(() => Gameplay.isReady, 3f));
+            for (int i = 0; i < 2; i++)
+            {
+                Game.Tap();
+                Assert.True(Game.Edge());
+            }
+            Assert.True(Game.Shoot());
+            Assert.True(Game.Shoot());
+
+            Game.Tap();
+            Assert.True(Game.Shoot());
+            Assert.True(Game.Edge());
+            Assert.True(TestGame.RunUntil(() => Game.Find("LevelCompleteView") != null, 3f));
+            Game.Wait(3f);
+            Assert.Null(Game.Find("ReviveView"));
+            Assert.Null(Game.Find("LevelFailedView"));
+            Assert.Equal(0u, TestGame.Manager.PlayerAccount.FailedLevelsCount);
+            Assert.Equal(3u, TestGame.Manager.PlayerAccount.CurrentLevel);
+        }
+
+        [Fact]
+        public void ARotatorCountsItsPhaseFromItsInit()
+        {
+            var rotator = new GameObject("Rotator").AddComponent<Rotate>();
+            // With a period as long as the session so far, a phase counted from the start of the
+            // session would be half a turn on: the top speed instead of the lowest.
+            rotator.Init(new Level.RotationParameters { MinimalAngularVelocity = 0f, MaximalAngularVelocity = 90f,
+                RotationPeriod = Time.time, StartingPhase = -Mathf.PI / 2 });
+            Game.Wait(0.1f);
+            Assert.InRange(rotator.transform.eulerAngles.z, 0f, 0.5f);
+        }
+
         private static int Reports(string achievement) =>
             Common.Serialization.JsonSerializer.Deserialize<Common.Achievements.AchievementsProgressData>(PlayerPrefs.GetString("achievements_data"))
                 .AchievementsData.Find(a => a.AchievementName == achievement).ReportsCount;
@@ -64,13 +107,37 @@ namespace Tests
         private static Level.LevelParameters Record(int index) =>
             ValviLix.UnityDatabase.Database.RuntimeInstance.GetTable<Data.Records.LevelRecord>().Records.First(r => r.LevelIndex == index).LevelParameters;
 
+        private static string Json<T>(T data) => Common.Serialization.JsonSerializer.Serialize(data);
+
+        [Fact]
+        public void ALevelPlaysACopyOfItsRecordScaledOnce()
+        {
+            TestGame.Manager.GlobalSettings.PointerRotation = 2f;
+            TestGame.PlayLevel();
+
+            Assert.Equal(90f, Record(1).LevelSegments[0].PointerRotation.MaximalAngularVelocity);
+            Assert.Equal(180f, Played().LevelSegments[0].PointerRotation.MaximalAngularVelocity);
+        }
+
+        [Fact]
+        public void ALevelWithoutARecordOrARuleFallsBackToTheFirstRecord()
+        {
+            ((System.Collections.Generic.List<Data.Records.LevelRecord>)ValviLix.UnityDatabase.Database.RuntimeInstance
+                .GetTable<Data.Records.LevelRecord>().Records).RemoveAll(r => r.LevelIndex == 3);
+            TestGame.Manager.PlayerAccount.SetCurrentLevel(3);
+            TestGame.PlayLevel();
+
+            Assert.Equal(Json(Record(1)), Json(Played()));
+            Assert.Equal("03", Game.Find("CurrentLevel").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
         [Fact]
         public void PastTheAuthoredLevelsTheRulesPickTheRecordToReplay()
         {
             TestGame.Manager.PlayerAccount.SetCurrentLevel(7);
             TestGame.PlayLevel();
 
-            Assert.Same(Record(4), Played());
+            Assert.Equal(Json(Record(4)), Json(Played()));
             Assert.Equal("07", Game.Find("CurrentLevel").GetComponent<UnityEngine.UI.Text>().text);
         }
 
@@ -85,7 +152,7 @@ namespace Tests
             var candidates = new[] { Record(4), Record(5) };
             for (int i = 0; i < 5; i++)
             {
-                Assert.Contains(played.LevelSegments[i], candidates.Select(c => c.LevelSegments[i]));
+                Assert.Contains(Json(played.LevelSegments[i]), candidates.Select(c => Json(c.LevelSegments[i])));
             }
         }
     }

@@ -118,6 +118,19 @@ namespace Tests
             Game.Wait(1f);
             Assert.True(goal == null);
             Assert.NotNull(Game.Find("Parent"));
+
+            var still = Prefabs.Jelly();
+            still.distortionRate = 0f;
+            var explosion = ScriptableObject.CreateInstance<ExplosionSettings>();
+            explosion.jellyExplosionSettings = still;
+            var stillGoal = UnityEngine.Object.Instantiate((GameObject)EngineHost.FindAsset("Goal1"), parent.transform);
+            EngineHost.Frame(0.02f);
+            var stillBody = stillGoal.transform.GetChild(0).gameObject;
+            Wire.Set(stillBody.GetComponent<GoalExplosionEffect>(), "settings", explosion);
+            start = stillBody.GetComponent<MeshFilter>().mesh.vertices.ToArray();
+            stillBody.GetComponent<GoalExplosionEffect>().Fuse(stillBody.transform.position);
+            Game.Wait(0.8f);
+            Assert.Equal(start, stillBody.GetComponent<MeshFilter>().mesh.vertices);
         }
 
         [Fact]

@@ -91,7 +91,10 @@ namespace Tests
             TestGame.PlayLevel();
             var level = ValviLix.UnityDatabase.Database.RuntimeInstance.GetTable<Data.Records.LevelRecord>().Records.First(r => r.LevelIndex == 1);
             Assert.Single(level.LevelParameters.LevelSegments);
-            Assert.Equal(20f, level.LevelParameters.LevelSegments[0].PointerRotation.MinimalAngularVelocity);
+            Assert.Equal(10f, level.LevelParameters.LevelSegments[0].PointerRotation.MinimalAngularVelocity);
+            var played = (Level.LevelParameters)typeof(Gameplay).GetField("levelParameters", System.Reflection.BindingFlags.Instance |
+                System.Reflection.BindingFlags.NonPublic).GetValue(Game.Find("Gameplay").GetComponent<Gameplay>());
+            Assert.Equal(20f, played.LevelSegments[0].PointerRotation.MinimalAngularVelocity);
             Assert.Single(Game.Goals());
             Assert.Equal("2", Game.Goals()[0].tag);
             Game.Wait(0.1f);
