@@ -183,7 +183,6 @@ namespace Tests
             Assert.Equal(5f, speed, 0);
             Assert.Equal(0, completed);
             Run(0.6f);
-            Run(0.5f);
             Assert.Equal(10f, speed);
             Assert.Equal(1, completed);
 
