@@ -62,7 +62,7 @@ namespace ColorSpin.UI
             {
                 int num = currencyAmmount / 1000;
                 // Rounding has no effect on a whole number; only whether f is non-zero matters.
-                float f = Mathf.Round((float)(currencyAmmount % 1000));
+                float f = Mathf.Round(currencyAmmount % 1000);
                 if (f != 0)
                 {
                     ammount = string.Format("{0}.{1}K", num, (int)(f / 100));

@@ -37,15 +37,14 @@ namespace ColorSpin.UI
         {
             base.Show(target);
 
-            var tanSlice = (Target.TargetHits - 1) * spaceAngle;
-            var startBound = Target.CenterAngle - tanSlice / 2f;
+            var span = (Target.TargetHits - 1) * spaceAngle;
+            var startBound = Target.CenterAngle - span / 2f;
             var currentRotation = 0f;
 
             for (int i = 0; i < Target.TargetHits; i++) {
-                GoalProgressItemView item = null;
                 // The first item reuses the template itself, so nothing is instantiated when
                 // TargetHits is 1, and when TargetHits is 0 the template is left as it is.
-                item = i == 0 ? progressViewTemplate : Instantiate(progressViewTemplate);
+                GoalProgressItemView item = i == 0 ? progressViewTemplate : Instantiate(progressViewTemplate);
                 item.transform.SetParent(transform);
                 item.transform.localPosition = Vector3.zero;
                 item.transform.localScale = Vector3.one;

@@ -74,7 +74,7 @@ namespace ColorSpin.UI
             // Integer percentage of cleared segments, truncated: 2 of 3 gives 66%. A SegmentCount
             // of zero divides by zero in float, and the cast of that result gives an undefined
             // integer.
-            progressText.text = $"{(int)((float)Target.Progress / (float)Target.SegmentCount * 100f)}%";
+            progressText.text = $"{(int)((float)Target.Progress / Target.SegmentCount * 100f)}%";
 
             if (progressAnimation != null) {
                 if (Target.Progress > 0) {
