@@ -60,7 +60,7 @@ namespace ColorSpin.UI
             this.contentSizeFitter.SetLayoutHorizontal();
             color.a = 1;
 
-            this.wordText.DOColor(color, this.moveDuration/2).SetEase(Ease.Linear).OnComplete(this.OnScaleComplete);
+            this.wordText.DOColor(color, this.moveDuration/2).SetEase(Ease.Linear).OnComplete(this.OnFadeInComplete);
 
             // Moves the point toward the world origin by offsetDistance; 0.3 covers 30% of the
             // way.
@@ -73,7 +73,7 @@ namespace ColorSpin.UI
             this.wordText.rectTransform.anchoredPosition = canvasScreenPosition;
         }
 
-        private void OnScaleComplete()
+        private void OnFadeInComplete()
         {
             Color color = Color.white;
             color.a = 0;
