@@ -56,10 +56,10 @@ namespace Common.Components
             float percent = (accelerationModel.CurrentSpeed - accelerationModel.MinSpeed) / (accelerationModel.MaxSpeed - accelerationModel.MinSpeed);
             float velocity = minVelocity + (maxVelocity - minVelocity) * percent;
             // Yaw change since the last call, taken the short way across 0/360 degrees.
-            float tmpAngle = Mathf.DeltaAngle(targetTransform.localEulerAngles.y, lastAngle.y);
+            float angleOffset = Mathf.DeltaAngle(targetTransform.localEulerAngles.y, lastAngle.y);
             // Smoke is emitted only while the turn exceeds the threshold angle from the trail
             // base.
-            if (Mathf.Abs(tmpAngle) > angle)
+            if (Mathf.Abs(angleOffset) > angle)
             {
                 emissionLeft.enabled = true;
                 velocityLeft.speedModifierMultiplier = velocity;
