@@ -90,8 +90,7 @@ namespace Common.Achievements
 
             if (data.Achieved)
             {
-                var id = data.AchievementId;
-                Social.ReportProgress(id, 100, (success) =>
+                Social.ReportProgress(data.AchievementId, 100, (success) =>
                 {
                     Debug.Log(string.Format("Achievement report status: {0}", success));            
                 });

@@ -38,9 +38,7 @@ namespace Common.Extensions
 
         public static T[] ToArray<T>(this Array arr)
         {
-            T[] buf = (T[])(object)arr;
-            
-            return buf;
+            return (T[])arr;
         }
 
         public static T Random<T>(this IEnumerable<T> collection)
@@ -130,11 +128,11 @@ namespace Common.Extensions
 
             foreach (var item in collection)
             {
-                int temp = maxGetterFunc(item);
+                int value = maxGetterFunc(item);
 
-                if (temp > maxValue)
+                if (value > maxValue)
                 {
-                    maxValue = temp;
+                    maxValue = value;
                 }
             }
 

@@ -21,8 +21,7 @@ namespace Common.Serialization
 
 		public static void Save<T>(string dataKey, T dataToSave)
 		{
-			string serializedData = JsonSerializer.Serialize(dataToSave);
-			Save(dataKey, serializedData);
+			Save(dataKey, JsonSerializer.Serialize(dataToSave));
 		}
 
 		public static void Save(string dataKey, string dataToSave)
@@ -48,8 +47,7 @@ namespace Common.Serialization
                 return null;
             }
             
-            T deserializedData = JsonSerializer.Deserialize<T>(data);
-            return deserializedData;
+            return JsonSerializer.Deserialize<T>(data);
         }
 
 		public static string Load(string dataKey, string defaultValue)

@@ -33,8 +33,8 @@ namespace Common.Tutorial
 				ContainerManager.Get<InputManager>().GetStrategy().LeftButtonDown -= OnInputDetected;
 			}
 
-			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonUp("AltRightButton");
-			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonUp("AltLeftButton");
+			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonUp(InputManager.ALT_RIGHT_BUTTON_NAME);
+			UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.SetButtonUp(InputManager.ALT_LEFT_BUTTON_NAME);
 		}
 
 		private void OnInputDetected(Vector2 direction)
