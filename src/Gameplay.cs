@@ -25,7 +25,7 @@ using static ColorSpin.UI.LevelProgressView;
 public class Gameplay : MonoBehaviour
 {
     protected const int FAST_COMPLETE_SECONDS = 5;
-    protected const int FAST_COMPLETE_MISSES_COUNT = 5;
+    protected const int FAST_COMPLETE_GOALS_COUNT = 5;
     [SerializeField]
     protected int ballMaxCount = 20;          // how many balls player has
     [SerializeField]
@@ -133,12 +133,11 @@ public class Gameplay : MonoBehaviour
             level = levels.FirstOrDefault(l => l.LevelIndex == currentLevel);
             if (level == null)
             {
-                var levelThere = levels.Where(r => r.LevelParameters.Reusable);
-                if (!levelThere.Any())
+                var candidateLevels = levels.Where(r => r.LevelParameters.Reusable);
+                if (!candidateLevels.Any())
                 {
-                    levelThere = levels;
+                    candidateLevels = levels;
                 }
-                int levelRecordsCount = levels.Count();
                 var rules = CsvReader.SplitCsvGrid(reusableLevelsRules.text);
                 // The reusable threshold is read from row 0 of the second-to-last column of the
                 // rules grid. Levels above it are assembled at random; levels at or below it are
@@ -152,7 +151,7 @@ public class Gameplay : MonoBehaviour
                     var segments = new LevelSegment[5];
                     for(int i = 0; i < segments.Length; i++)
                     {
-                        segments[i] = levelThere.Where(l => l.LevelParameters.LevelSegments.Count() >= segments.Length).Select(l => l.LevelParameters.LevelSegments[i]).Random();
+                        segments[i] = candidateLevels.Where(l => l.LevelParameters.LevelSegments.Count() >= segments.Length).Select(l => l.LevelParameters.LevelSegments[i]).Random();
                     }
                     levelParameters = new LevelParameters();
                     levelParameters.LevelSegments = segments;
@@ -574,10 +573,10 @@ public class Gameplay : MonoBehaviour
             int currentCount = destroyedGoalsCount;
 
             // QuickGun is granted when at least five more goals are destroyed within five seconds
-            // of this hit. The count is of destroyed goals, not misses.
-            var fastWatch = UniRx.Scheduler.Schedule(Scheduler.MainThread, Scheduler.MainThread.Now.AddSeconds(FAST_COMPLETE_SECONDS), () =>
+            // of this hit.
+            UniRx.Scheduler.Schedule(Scheduler.MainThread, Scheduler.MainThread.Now.AddSeconds(FAST_COMPLETE_SECONDS), () =>
             {
-                if (destroyedGoalsCount - currentCount >= FAST_COMPLETE_MISSES_COUNT)
+                if (destroyedGoalsCount - currentCount >= FAST_COMPLETE_GOALS_COUNT)
                 {
                     ContainerManager.Get<AchievementsManager>().ReportProgress(AchievementsNames.QuickGun, 100);
                 }

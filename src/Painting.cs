@@ -96,12 +96,12 @@ public class Painting : MonoBehaviour
         // Zones here are equal 360 / n splits with no gaps, so they do not match the drawn panel
         // arcs exactly. Integer division: 7 colors give 51° zones.
         int zoneSize = 360 / colorsData.Length;
-        var dict = colorsData.ToDictionary(
+        var zones = colorsData.ToDictionary(
             k => colorsData.IndexOf(k) * zoneSize, 
             c => c);
         // Picks the last zone whose start lies below the exit angle. For an angle of exactly 0
         // there is none and color is null.
-        var color = dict.LastOrDefault(c => c.Key < angle).Value;
+        var color = zones.LastOrDefault(c => c.Key < angle).Value;
 
         if(color == null)
         {
